@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// Singleton set in Start; Announce before any instance has started throws on the null reference.
+/// </summary>
+public class AnnouncerText : MonoBehaviour {
+
+[SerializeField]
+protected TextMesh text;
+
+[SerializeField]
+protected Animator animator;
+
+protected static AnnouncerText instance;
+
+public static void Announce(string message)
+{
+	instance.announce(message);
+}
+
+protected void announce(string message)
+{
+	text.text = message;
+	
+	animator.Play("New Wave");
+}
+
+void Start()
+{
+	instance = this;
+}
+
+}
