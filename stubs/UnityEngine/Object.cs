@@ -47,6 +47,7 @@ public sealed class GameObject : Object
     public Collider collider => GetComponent<Collider>();
     public Camera camera => GetComponent<Camera>();
     public Renderer renderer => GetComponent<Renderer>();
+    public AudioSource audio => GetComponent<AudioSource>();
 
     public Component AddComponent(Type type)
     {
@@ -84,7 +85,7 @@ public class Component : Object
     public Collider collider => gameObject.collider;
     public Camera camera => gameObject.camera;
     public Renderer renderer => gameObject.renderer;
-    public AudioSource audio => GetComponent<AudioSource>();
+    public AudioSource audio => gameObject.audio;
 
     public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponentInChildren<T>();
