@@ -176,7 +176,7 @@ public static class Host
             TextMesh text = g.GetComponent<TextMesh>();
             Console.WriteLine($"{indent}{g.name}{(same.Count() > 1 ? " x" + same.Count() : "")}{(g.activeSelf ? "" : " inactive")}"
                 + $" at {t.position} y {(MathF.Atan2(f.x, f.z) * Mathf.Rad2Deg + 360) % 360:F0} scale {t.localScale}"
-                + (r ? $" renderer {(r.enabled ? "on" : "off")}{(r.material ? " " + r.material.color : "")}" : "")
+                + (r ? $" renderer {(r.enabled ? "on" : "off")}{(r.sharedMaterial ? " " + r.sharedMaterial.color : "")}" : "")
                 + (c ? $" collider {(c.enabled ? "on" : "off")}" : "")
                 + (text ? $" text \"{text.text}\"" : "")
                 + (g.camera ? $" size {g.camera.orthographicSize:F2}" : ""));

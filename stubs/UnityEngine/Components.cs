@@ -78,7 +78,7 @@ public static class Physics
     // colliders on active objects that has begun to overlap.
     internal static void Step(GameObject[] live)
     {
-        foreach (var g in live) if (g.rigidbody) g.rigidbody.Step();
+        foreach (var body in live.Select(g => g.rigidbody)) if (body) body.Step();
         var colliders = live.SelectMany(g => g.components.OfType<SphereCollider>()).Where(c => c.enabled).ToArray();
         var at = colliders.Select(c => c.transform.position).ToArray();
         var size = colliders.Select(c => c.radius * MaxAbs(c.transform.lossyScale)).ToArray();
