@@ -18,7 +18,6 @@ public static class Host
         for (string line; (line = Console.ReadLine()) != null;) Command(line.Trim());
     }
 
-    // The scenes in build order.
     public static void Register()
     {
         if (Engine.scenes.Count > 0) return;
@@ -26,7 +25,6 @@ public static class Host
         Engine.scenes.Add(("Game Scene", BuildGame));
     }
 
-    // Axis=value, key, a number of frames, dump or gizmos.
     public static void Command(string line)
     {
         string[] axis = line.Split('=');
@@ -50,9 +48,6 @@ public static class Host
         camera.gameObject.AddComponent<CameraController>();
         RunContextMenu(camera.gameObject.AddComponent<Pixelizer>(), "Clear and Rebuild");
 
-        var announcer = new GameObject("Announcer");
-        Set(announcer.AddComponent<AnnouncerText>(), "text", announcer.AddComponent<TextMesh>(), "animator", announcer.AddComponent<Animator>());
-
         var bullet = new GameObject("Bullet");
         bullet.AddComponent<SphereCollider>().radius = .2f;
         Set(bullet.AddComponent<Bullet>(), "destructionEffect", Effect("Bullet Hit"), "sqrMagToDieAt", 30 * 30f);
@@ -74,6 +69,8 @@ public static class Host
             "geoms", new[] { Geom(0, new Color(0, 1, 1)), Geom(1, new Color(1, .5f, 0)) });
         Set(drone.AddComponent<Drone>(), "m_joints", Chain(drone, "Tail", 3, -.4f));
         Set(new GameObject("Enemy Spawner").AddComponent<EnemySpawner>(), "enemy", Engine.Prefab(drone));
+        var announcer = new GameObject("Announcer");
+        Set(announcer.AddComponent<AnnouncerText>(), "text", announcer.AddComponent<TextMesh>(), "animator", announcer.AddComponent<Animator>());
 
         var nemesis = new GameObject("Nemesis");
         nemesis.transform.position = new Vector3(0, 0, 18);

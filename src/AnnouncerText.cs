@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Singleton set in Start; Announce before any instance has started throws on the null reference.
+/// Singleton set in Awake, so it is there before any Start announces.
 /// </summary>
 public class AnnouncerText : MonoBehaviour {
 
@@ -25,7 +25,7 @@ protected void announce(string message)
 	animator.Play("New Wave");
 }
 
-void Start()
+void Awake()
 {
 	instance = this;
 }

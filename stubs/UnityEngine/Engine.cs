@@ -51,7 +51,9 @@ public static class Engine
     {
         frame++;
         Time.time = frame * Time.deltaTime;
-        foreach (var b in Behaviours().Where(b => !b.started))
+        var fresh = Behaviours().Where(b => !b.started).ToList();
+        fresh.ForEach(b => Call(b, "Awake"));
+        foreach (var b in fresh)
         {
             b.started = true;
             if (Call(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
