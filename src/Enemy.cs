@@ -21,7 +21,7 @@ public void Damage(int amount, int playerNumber)
 {
 	HP -= amount;
 	
-	if(HP <= 0)
+	if(HP <= 0 && enabled)
 	{
 	    // geoms is indexed by player number, so it needs an entry for each player (0 and 1).
 	    Instantiate(geoms[playerNumber],
@@ -35,6 +35,7 @@ public void Damage(int amount, int playerNumber)
 protected void Die()
 {
     // Destroy is deferred, so the effect below still reads this frame's position.
+    enabled = false;
     Destroy(gameObject);
 	Instantiate(destructionEffect, transform.position, Quaternion.identity);
 }
@@ -73,7 +74,7 @@ protected void OnCollisionEnter(Collision c)
 {
 	PlayerShip p = c.gameObject.GetComponent<PlayerShip>();
 	
-	if(p)
+	if(p && enabled)
 	{
 		p.Stun(playerStunTime);
 		Die();
