@@ -34,8 +34,8 @@ public void Damage(int amount, int playerNumber)
 
 protected void Die()
 {
-    // Destroy is deferred, so the effect below still reads this frame's position.
     enabled = false;
+    // Destroy is deferred, so the effect below still reads this frame's position.
     Destroy(gameObject);
 	Instantiate(destructionEffect, transform.position, Quaternion.identity);
 }
