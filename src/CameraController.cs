@@ -8,7 +8,7 @@ protected static CameraController instance;
 /// <summary>
 /// Starts the zoom on the shared instance; needs a CameraController to have run Start.
 /// </summary>
-public static void DoomZoon(Transform t)
+public static void DoomZoom(Transform t)
 {
 	instance.StartCoroutine(instance._doomZoom(t));
 }

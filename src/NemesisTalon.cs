@@ -37,7 +37,7 @@ void OnCollisionEnter(Collision c)
 		
 		Arm.CurlInKill(ps);
 		 
-		CameraController.DoomZoon(Arm.FirstJoint);
+		CameraController.DoomZoom(Arm.FirstJoint);
 		 
 		// Runs on this talon; destroying it before the reload would stop the game from ending.
 		StartCoroutine(EndGame());
