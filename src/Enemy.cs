@@ -48,11 +48,11 @@ protected void Start()
 protected void Update()
 {
 	// Both PlayerShips slots must be filled before any enemy updates, or this throws.
-	Vector3 input0 = PlayerShip.PlayerShips[0].transform.position;
-	Vector3 input1 = PlayerShip.PlayerShips[1].transform.position;
+	Vector3 target0 = PlayerShip.PlayerShips[0].transform.position;
+	Vector3 target1 = PlayerShip.PlayerShips[1].transform.position;
 		
-	Vector3 movement0 = input0 - transform.position;
-	Vector3 movement1 = input1 - transform.position;
+	Vector3 movement0 = target0 - transform.position;
+	Vector3 movement1 = target1 - transform.position;
 	
 	Vector3 movement = movement0;
 	

@@ -76,10 +76,10 @@ protected void Update()
 	// Breathes
 	transform.localScale = new Vector3(1 + Mathf.Sin(Time.time) * .07f, 1, 1 + Mathf.Cos(Time.time * 1.2f) * .09f) * scale;
 	
-    Vector3 input0 = PlayerShip.PlayerShips[playerToSeek].transform.position;
+    Vector3 target = PlayerShip.PlayerShips[playerToSeek].transform.position;
 	
 	// Offset is not normalized, so the boss closes faster when the player is far away.
-	Vector3 movement = input0 - transform.position;
+	Vector3 movement = target - transform.position;
 	
 	// Translate is in local space, which the scale and rotation above also affect.
 	transform.Translate(movement * moveSpeed * Time.deltaTime * speedFactor);
